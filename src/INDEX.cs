@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Plain holder for an i and j pair.
+/// </summary>
+class INDEX
+{
+    public int i;
+    public int j;
+
+    public INDEX(int _i, int _j)
+    {
+        i = _i;
+        j = _j;
+    }
+}
