@@ -74,7 +74,8 @@ public class AdmobRewardedAds : MonoBehaviour
 
 
     /// <summary>
-    /// Does nothing when no ad is loaded yet; the caller gets no callback in that case.
+    /// Shows nothing when no ad is loaded yet, and the caller gets no callback in that case; a new
+    /// ad is requested then, for the next call.
     /// </summary>
     public void CallAdmobReward()
     {
@@ -82,7 +83,8 @@ public class AdmobRewardedAds : MonoBehaviour
         {
             rewardBasedVideo.Show();
         }
-       
+        else
+            RequestRewardBasedVideo();
     }
 
     public void HandleRewardBasedVideoLoaded(object sender, System.EventArgs args)
@@ -97,8 +99,9 @@ public class AdmobRewardedAds : MonoBehaviour
             "HandleRewardBasedVideoFailedToLoad event received with message: "
                              + args.Message);
 
-        // A load failure is passed on to Common but is not re-requested here, so the next ad loads
-        // only after a close.
+        // A load failure is passed on to Common but is not re-requested here, so a lost network
+        // does not set off a loop of requests; CallAdmobReward asks again when the player next
+        // wants a video.
         Common.RewardFail();
     }
 

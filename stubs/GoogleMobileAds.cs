@@ -1,5 +1,6 @@
 // Stand-in for the Google Mobile Ads (AdMob) plug-in (GoogleMobileAds.Api), an ad service that
-// can't be had here: loading succeeds on the next frame, and a shown ad's events come on the frame
+// can't be had here: loading succeeds on the next frame (or fails there while a test has set
+// RewardBasedVideoAd.offline), and a shown ad's events come on the frame
 // after Show, as a real ad's come after the video.
 using System;
 using UnityEngine;
@@ -42,6 +43,7 @@ namespace GoogleMobileAds.Api
         internal static RewardBasedVideoAd instance;
         public static RewardBasedVideoAd Instance => instance ??= new RewardBasedVideoAd();
         bool loaded;
+        public static bool offline;
 
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdStarted, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -49,6 +51,11 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId) => Engine.Later(() =>
         {
+            if (offline)
+            {
+                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "Network Error" });
+                return;
+            }
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         });

@@ -182,11 +182,23 @@ public class GameTests : IDisposable
     }
 
     [Theory]
-    [InlineData(0, "Unity Ads rewarded video played", "AdMob")]
-    [InlineData(1, "AdMob rewarded video played", "Unity Ads")]
-    public void AWatchedVideoGivesTenCoins(int rewardCount, string played, string notPlayed)
+    [InlineData(0, "Unity Ads rewarded video played", "AdMob", false)]
+    [InlineData(1, "AdMob rewarded video played", "Unity Ads", false)]
+    [InlineData(1, "AdMob rewarded video played", "Unity Ads", true)]
+    public void AWatchedVideoGivesTenCoins(int rewardCount, string played, string notPlayed, bool noNetworkAtStart)
     {
+        GoogleMobileAds.Api.RewardBasedVideoAd.offline = noNetworkAtStart;
         NewGame((Common.KEY_REWARD_COUNT, rewardCount));
+        if (noNetworkAtStart)
+        {
+            // The first AdMob load failed: that turn shows nothing, and the next AdMob turn plays.
+            GoogleMobileAds.Api.RewardBasedVideoAd.offline = false;
+            Press("BtnMoreHint");
+            Press("BtnWatchVid");
+            Assert.Equal("10", Face.txtCoin.text);
+            Press("BtnNo");
+            Common.SetInt(Common.KEY_REWARD_COUNT, rewardCount);
+        }
         Press("BtnMoreHint");
         Assert.True(Face.canvasWatchVid.activeSelf);
         Press("BtnWatchVid");
