@@ -728,7 +728,7 @@ public class GameScene : MonoBehaviour
 	/// The index of the stored run equal to lst in either direction is returned, so swiping a run
 	/// backwards also counts. If none matches, -1 is returned.
 	/// </summary>
-	private int IsInLst2(List<List<INDEX>> doubleLst, List<INDEX> lst)
+	private int IndexInLst(List<List<INDEX>> doubleLst, List<INDEX> lst)
 	{
 		int result = -1;
 
@@ -781,7 +781,7 @@ public class GameScene : MonoBehaviour
 		bool bCorrect = false;
 		if (currTotal == TARGET_NUM)
 		{
-			int locate = IsInLst2(allSatisfiedCombs, letterIndexLst);
+			int locate = IndexInLst(allSatisfiedCombs, letterIndexLst);
 			if (locate > -1)
 			{
 				// A run that was already found gives no credit and its line is cleared.
