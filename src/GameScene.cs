@@ -72,7 +72,6 @@ public class GameScene : MonoBehaviour
 			lines[i].startWidth = 1.2f * (Screen.width / 750f);
 			lines[i].endWidth = 1.2f * (Screen.width / 750f);
 		}
-		int currLevel = Common.GetInt(Common.KEY_CURR_LEVEL);
 		// GenTargetNum returns a value from 5 to 24, so one of the four branches below always sets
 		// the grid size. Bigger targets get bigger grids.
 		TARGET_NUM = GenTargetNum();
@@ -804,7 +803,7 @@ public class GameScene : MonoBehaviour
 			int j2 = letterIndexLst[letterIndexLst.Count - 1].j;
 			// The line snaps to the centres of the first and last selected cells. Incrementing
 			// colorIndex afterwards leaves it drawn, and the next swipe uses the next renderer.
-			DrawLineRenderer(colorIndex, Common.colors[colorIndex % Common.colors.Length], gPosArr[letterIndexLst[0].i, letterIndexLst[0].j], gPosArr[letterIndexLst[letterIndexLst.Count - 1].i, letterIndexLst[letterIndexLst.Count - 1].j]);
+			DrawLineRenderer(colorIndex, Common.colors[colorIndex % Common.colors.Length], gPosArr[i1, j1], gPosArr[i2, j2]);
 			colorIndex++;
 		}
 		else
