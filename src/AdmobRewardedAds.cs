@@ -35,10 +35,9 @@ public class AdmobRewardedAds : MonoBehaviour
     }
     void Start()
     {
-        string appId = androidAppId;
         // The SDK is initialised before the rewarded instance is fetched and the first request is
         // made.
-        MobileAds.Initialize(appId);
+        MobileAds.Initialize(androidAppId);
 
         // RewardBasedVideoAd is a shared SDK instance, so handlers attach once here and stay for
         // the app's lifetime.
@@ -66,10 +65,8 @@ public class AdmobRewardedAds : MonoBehaviour
 
     void RequestRewardBasedVideo()
 	{
-		string adUnitId = androidAdmobRewardId;
-
 		AdRequest request = new AdRequest.Builder().Build();
-		rewardBasedVideo.LoadAd (request, adUnitId);
+		rewardBasedVideo.LoadAd (request, androidAdmobRewardId);
 	}
 
 
